@@ -19,6 +19,7 @@ namespace Garteno.ImageProcessing
             // Without this, Exited never fires and errors and exit code are never reported.
             process.EnableRaisingEvents = true;
             process.Exited += Process_Exited;
+            process.OutputDataReceived += Process_OutputDataReceived;
         }
 
         public void StartStitching(string tempFolder, string outputFile)
@@ -29,9 +30,11 @@ namespace Garteno.ImageProcessing
             {
                 CreateNoWindow = true,
                 UseShellExecute = false,
-                RedirectStandardError = true
+                RedirectStandardError = true,
+                RedirectStandardOutput = true
             };
             process.Start();
+            process.BeginOutputReadLine();
         }
 
         public void StopStitching()
@@ -41,7 +44,9 @@ namespace Garteno.ImageProcessing
 
         private void Process_Exited(object sender, EventArgs e)
         {
-            // Read stderr and the exit code before Close, which releases them.
+            // Waits for the last output lines, then reads stderr and the exit code before Close,
+            // which releases them.
+            process.WaitForExit();
             var err = process.StandardError.ReadToEnd();
             var exitcode = process.ExitCode;
             Exited.Invoke(sender, new HuginExitedEventArgs(output, err, exitcode));
@@ -54,6 +59,7 @@ namespace Garteno.ImageProcessing
         {
             output = output + "\n" + e.Data;
             Console.WriteLine(e.Data);
+            OutputDataReceived.Invoke(sender, new HuginExitedEventArgs(e.Data, "", 0));
         }
 
         private static string QuoteArgument(string value)
