@@ -1,3 +1,5 @@
+using Garteno.Database;
+using Garteno.Database.Models;
 using Garteno.ImageProcessing;
 using System;
 using System.Drawing;
@@ -13,6 +15,13 @@ namespace Garteno.Example
     {
         static void Main(string[] args)
         {
+            DatabaseConnector.CreateDatabase();
+            DatabaseConnector.CreateDatabaseScheme();
+            DatabaseConnector.CreateSuperUser();
+            DatabaseInjector.InjectData();
+            var user = DatabaseConnector.LoginModel("Garteno", "1234");
+            Console.WriteLine("Logged in as {0}; {1} patients", user.FullName, DatabaseConnector.Query<dbPatient>().Count);
+
             using (var image = new Bitmap(101, 60))
             using (var scaled = ImageProcessor.ScaleImage(image, 0.5f))
             {
