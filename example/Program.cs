@@ -1,7 +1,10 @@
+using EDSDKLib;
 using Garteno.Database;
 using Garteno.Database.Models;
+using Garteno.Devices;
 using Garteno.ImageProcessing;
 using System;
+using System.Collections.Concurrent;
 using System.Drawing;
 using System.Threading;
 
@@ -27,6 +30,27 @@ namespace Garteno.Example
             {
                 Console.WriteLine("Scaled {0}x{1} to {2}x{3}", image.Width, image.Height, scaled.Width, scaled.Height);
             }
+
+            var snapshots = new BlockingCollection<Bitmap>();
+            var webcam = DSFramework.GetCameraDevices()[0];
+            webcam.Download += (s, e) => snapshots.Add(e.Bitmap);
+            var webcamController = new DSCameraController(webcam);
+            webcamController.Run();
+            webcamController.RequestAction(new ActionRequest(ActionRequest.Command.CAMERA_TAKE_PICTURE, ActionRequestArgs.Empty));
+            snapshots.Take().Save("snapshot.png");
+            webcamController.RequestAction(new ActionRequest(ActionRequest.Command.CLOSING, ActionRequestArgs.Empty));
+            Console.WriteLine("Saved a DirectShow snapshot as snapshot.png");
+
+            // EDSDK.PressShutter belongs to the EDSDK stand-in: it plays the photographer.
+            var eos = EosFramework.GetCameraDevices()[0];
+            eos.Download += (s, e) => { if (e.Status == DownloadEventArgs.DownloadStatus.COMPLETED) snapshots.Add(e.Bitmap); };
+            var eosController = new EosCameraController(eos);
+            eosController.Run();
+            eosController.RequestAction(new ActionRequest(ActionRequest.Command.CAMERA_GET_PROPERTY, ActionRequestArgs.Empty));
+            EDSDK.PressShutter(eos.Camera);
+            snapshots.Take().Save("eos.jpg");
+            eosController.RequestAction(new ActionRequest(ActionRequest.Command.CLOSING, ActionRequestArgs.Empty));
+            Console.WriteLine("EOS camera {0}: {1} properties read; saved its picture as eos.jpg", eos.Properties[0x100], eos.Properties.Count);
 
             if (args.Length > 0)
             {
