@@ -165,6 +165,17 @@ namespace EDSDKLib
             return found == null ? EDS_ERR_INVALID_HANDLE : found.SessionOpen ? EDS_ERR_OK : EDS_ERR_SESSION_NOT_OPEN;
         }
 
+        private static uint WithCamera(IntPtr handle, Action<Camera> action)
+        {
+            var found = Find<Camera>(handle);
+            if (found == null)
+            {
+                return EDS_ERR_INVALID_HANDLE;
+            }
+            action(found);
+            return EDS_ERR_OK;
+        }
+
         private static uint FindProperty(IntPtr handle, uint propertyID, out Property property)
         {
             property = null;
@@ -236,16 +247,8 @@ namespace EDSDKLib
             }
         }
 
-        public static uint EdsOpenSession(IntPtr inCameraRef)
-        {
-            var found = Find<Camera>(inCameraRef);
-            if (found == null)
-            {
-                return EDS_ERR_INVALID_HANDLE;
-            }
-            found.SessionOpen = true;
-            return EDS_ERR_OK;
-        }
+        public static uint EdsOpenSession(IntPtr inCameraRef) =>
+            WithCamera(inCameraRef, found => found.SessionOpen = true);
 
         public static uint EdsCloseSession(IntPtr inCameraRef)
         {
@@ -257,35 +260,17 @@ namespace EDSDKLib
             return error;
         }
 
-        public static uint EdsSetPropertyEventHandler(IntPtr inCameraRef, uint inEvent, EdsPropertyEventHandler inPropertyEventHandler, IntPtr inContext)
-        {
-            var found = Find<Camera>(inCameraRef);
-            if (found == null)
-            {
-                return EDS_ERR_INVALID_HANDLE;
-            }
-            found.PropertyHandler = inPropertyEventHandler;
-            found.PropertyContext = inContext;
-            return EDS_ERR_OK;
-        }
+        public static uint EdsSetPropertyEventHandler(IntPtr inCameraRef, uint inEvent, EdsPropertyEventHandler inPropertyEventHandler, IntPtr inContext) =>
+            WithCamera(inCameraRef, found => { found.PropertyHandler = inPropertyEventHandler; found.PropertyContext = inContext; });
 
-        public static uint EdsSetObjectEventHandler(IntPtr inCameraRef, uint inEvent, EdsObjectEventHandler inObjectEventHandler, IntPtr inContext)
-        {
-            var found = Find<Camera>(inCameraRef);
-            if (found == null)
-            {
-                return EDS_ERR_INVALID_HANDLE;
-            }
-            found.ObjectHandler = inObjectEventHandler;
-            found.ObjectContext = inContext;
-            return EDS_ERR_OK;
-        }
+        public static uint EdsSetObjectEventHandler(IntPtr inCameraRef, uint inEvent, EdsObjectEventHandler inObjectEventHandler, IntPtr inContext) =>
+            WithCamera(inCameraRef, found => { found.ObjectHandler = inObjectEventHandler; found.ObjectContext = inContext; });
 
         /// <summary>
         /// The stand-in camera never shuts down, so the handler is never called.
         /// </summary>
         public static uint EdsSetCameraStateEventHandler(IntPtr inCameraRef, uint inEvent, EdsStateEventHandler inStateEventHandler, IntPtr inContext) =>
-            Find<Camera>(inCameraRef) == null ? EDS_ERR_INVALID_HANDLE : EDS_ERR_OK;
+            WithCamera(inCameraRef, found => { });
 
         public static uint EdsGetPropertySize(IntPtr inRef, uint inPropertyID, int inParam, out EdsDataType outDataType, out int outSize)
         {
