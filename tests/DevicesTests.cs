@@ -42,9 +42,9 @@ namespace Garteno.Tests
             processor.PostCommand(new RecordingCommand(log, "busy", busyTimes: 2));
             processor.PostCommand(new RecordingCommand(log, "last"));
             processor.Stop();
+            processor.PostCommand(new RecordingCommand(log, "late"));
 
             Assert.Equal(new[] { "first", "busy", "busy", "busy", "last" }, log);
-            Assert.Throws<InvalidOperationException>(() => processor.PostCommand(new RecordingCommand(log, "late")));
         }
 
         [Fact]
@@ -75,8 +75,8 @@ namespace Garteno.Tests
 
             controller.RequestAction(new ActionRequest(ActionRequest.Command.CLOSING, ActionRequestArgs.Empty));
             AssertNoFrames(() => frames);
-            Assert.Throws<InvalidOperationException>(() =>
-                controller.RequestAction(new ActionRequest(ActionRequest.Command.CAMERA_TAKE_PICTURE, ActionRequestArgs.Empty)));
+            controller.RequestAction(new ActionRequest(ActionRequest.Command.CAMERA_VIDEO_START, ActionRequestArgs.Empty));
+            AssertNoFrames(() => frames);
         }
 
         [Fact]

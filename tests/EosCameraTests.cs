@@ -58,8 +58,8 @@ namespace Garteno.Tests
         [Fact]
         public void RunOpensTheSessionAndCloseClosesIt()
         {
-            controller.RequestAction(new ActionRequest(ActionRequest.Command.CAMERA_GET_PROPERTY, new NativeActionRequestArgs(new IntPtr(0x401))));
             Assert.Equal("property 11", Next()); // 0x0B, written while the session opened
+            controller.RequestAction(new ActionRequest(ActionRequest.Command.CAMERA_GET_PROPERTY, new NativeActionRequestArgs(new IntPtr(0x401))));
             Assert.Equal("property 1025", Next());
 
             Close();

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using System.Threading;
 
@@ -18,13 +19,23 @@ namespace Garteno.Devices
             thread.Start();
         }
 
+        /// <summary>
+        /// A command posted after Stop is dropped: a device may still raise events while the last
+        /// commands run.
+        /// </summary>
         public void PostCommand(Command command)
         {
-            commands.Add(command);
+            try
+            {
+                commands.Add(command);
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         /// <summary>
-        /// Lets the commands already posted run, then ends the thread. Later posts throw.
+        /// Lets the commands already posted run, then ends the thread.
         /// </summary>
         public void Stop()
         {

@@ -51,7 +51,8 @@ namespace Accord.Video.DirectShow
 
     /// <summary>
     /// Once started, raises NewFrame about 25 times a second on its own thread, each frame drawn
-    /// with its number, until SignalToStop or Stop.
+    /// with a square that moves from frame to frame, until SignalToStop or Stop. It draws no text:
+    /// libgdiplus's text is not safe across threads.
     /// </summary>
     public class VideoCaptureDevice
     {
@@ -114,7 +115,7 @@ namespace Accord.Video.DirectShow
                     using (var g = Graphics.FromImage(frame))
                     {
                         g.Clear(Color.FromArgb(number * 5 % 256, 80, 160));
-                        g.DrawString("Frame " + number, SystemFonts.DefaultFont, Brushes.White, 10, 10);
+                        g.FillRectangle(Brushes.White, number * 4 % FrameSize.Width, 10, 20, 20);
                     }
                     NewFrame?.Invoke(this, new NewFrameEventArgs(frame));
                     if (triggered && ProvideSnapshots)

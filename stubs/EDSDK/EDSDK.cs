@@ -435,7 +435,7 @@ namespace EDSDKLib
                 using (var g = Graphics.FromImage(picture))
                 {
                     g.Clear(Color.SteelBlue);
-                    g.DrawString("Picture " + number, SystemFonts.DefaultFont, Brushes.White, 20, 20);
+                    g.FillEllipse(Brushes.White, number * 40 % 600, 20, 40, 40);
                 }
                 picture.Save(data, ImageFormat.Jpeg);
                 var item = NewHandle(new DirectoryItem { Data = data.ToArray() });
