@@ -145,15 +145,15 @@ namespace Accord.Video.DirectShow
             ClientSize = new Size(280, 80);
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Left = 110, Top = 45 };
             var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Left = 195, Top = 45 };
-            foreach (FilterInfo device in new FilterInfoCollection(FilterCategory.VideoInputDevice))
+            var filters = new FilterInfoCollection(FilterCategory.VideoInputDevice);
+            foreach (FilterInfo device in filters)
             {
                 devices.Items.Add(device.Name);
             }
             devices.SelectedIndex = 0;
             ok.Click += (s, e) =>
             {
-                var device = new FilterInfoCollection(FilterCategory.VideoInputDevice)[devices.SelectedIndex];
-                VideoDevice = new VideoCaptureDevice(device.MonikerString) { ProvideSnapshots = ConfigureSnapshots };
+                VideoDevice = new VideoCaptureDevice(filters[devices.SelectedIndex].MonikerString) { ProvideSnapshots = ConfigureSnapshots };
             };
             Controls.AddRange(new Control[] { devices, ok, cancel });
             AcceptButton = ok;

@@ -142,7 +142,7 @@ namespace EDSDKLib
         {
             lock (objects)
             {
-                var handle = new IntPtr(Interlocked.Increment(ref lastHandle));
+                var handle = new IntPtr(++lastHandle);
                 objects[handle] = item;
                 return handle;
             }
