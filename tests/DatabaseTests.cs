@@ -2,6 +2,7 @@ using Garteno.Database;
 using Garteno.Database.Enums;
 using Garteno.Database.Models;
 using System;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -69,6 +70,20 @@ namespace Garteno.Tests
 
             var birthmarkImage = RoundTrip(new dbBirthmarkImage(BirthmarkId: 7, FileName: "b.png", Comment: "c", BirthmarkTime: day), b => b.FileName = "d.png");
             Assert.Equal((7L, "d.png", "c", day), (birthmarkImage.BirthmarkId, birthmarkImage.FileName, birthmarkImage.Comment, birthmarkImage.BirthmarkTime));
+            Assert.Null(Assert.Single(DatabaseConnector.Query<dbBirthmarkImage>()).BirthmarkTime);
+        }
+
+        [Fact]
+        public void WritingWithoutTheSchemeFails()
+        {
+            DatabaseConnector.DeleteDatabase();
+            DatabaseConnector.CreateDatabase();
+            var patient = new dbPatient(Name: "Ada");
+
+            Assert.Throws<SQLiteException>(() => DatabaseConnector.Insert(patient));
+            Assert.Equal(0, patient.Id);
+            Assert.Throws<SQLiteException>(() => DatabaseConnector.Update(patient));
+            Assert.Throws<SQLiteException>(() => DatabaseConnector.Delete(patient));
         }
 
         /// <summary>

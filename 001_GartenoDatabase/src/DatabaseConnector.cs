@@ -201,7 +201,7 @@ namespace Garteno.Database
                 }
                 catch (Exception e)
                 {
-
+                    throw;
                 }
                 finally
                 {
@@ -227,7 +227,7 @@ namespace Garteno.Database
                 }
                 catch (Exception e)
                 {
-
+                    throw;
                 }
                 finally
                 {
@@ -253,7 +253,7 @@ namespace Garteno.Database
                 }
                 catch (Exception e)
                 {
-
+                    throw;
                 }
                 finally
                 {

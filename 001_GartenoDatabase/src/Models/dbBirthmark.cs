@@ -28,8 +28,7 @@ namespace Garteno.Database.Models
         public DateTime? FirstBirthmarkTime
         {
             get {
-                DateTime.TryParseExact(_firstBirthmarkTime, DateTimePattern, null, System.Globalization.DateTimeStyles.None, out var dt);
-                return dt;
+                return DateTime.TryParseExact(_firstBirthmarkTime, DateTimePattern, null, System.Globalization.DateTimeStyles.None, out var dt) ? dt : (DateTime?)null;
             }
             set { _firstBirthmarkTime = value?.ToString(DateTimePattern) ?? string.Empty; }
         }

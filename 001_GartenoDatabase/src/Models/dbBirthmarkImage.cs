@@ -25,8 +25,7 @@ namespace Garteno.Database.Models
         public DateTime? BirthmarkTime
         {
             get {
-                DateTime.TryParseExact(_dateTime, DateTimePattern, null, System.Globalization.DateTimeStyles.None, out var dt);
-                return dt;
+                return DateTime.TryParseExact(_dateTime, DateTimePattern, null, System.Globalization.DateTimeStyles.None, out var dt) ? dt : (DateTime?)null;
             }
             set { _dateTime = value?.ToString(DateTimePattern) ?? string.Empty; }
         }

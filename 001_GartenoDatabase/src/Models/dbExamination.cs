@@ -21,8 +21,7 @@ namespace Garteno.Database.Models
         public DateTime? ExaminationTime
         {
             get {
-                DateTime.TryParseExact(_examinationTime, DateTimePattern, null, System.Globalization.DateTimeStyles.None, out var dt);
-                return dt;
+                return DateTime.TryParseExact(_examinationTime, DateTimePattern, null, System.Globalization.DateTimeStyles.None, out var dt) ? dt : (DateTime?)null;
             }
             set { _examinationTime = value?.ToString(DateTimePattern) ?? string.Empty; }
         }

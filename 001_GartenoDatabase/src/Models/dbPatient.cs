@@ -24,8 +24,7 @@ namespace Garteno.Database.Models
         public DateTime? BirthDate
         {
             get {
-                DateTime.TryParseExact(_birthDate, DateTimePattern, null, System.Globalization.DateTimeStyles.None, out var dt);
-                return dt;
+                return DateTime.TryParseExact(_birthDate, DateTimePattern, null, System.Globalization.DateTimeStyles.None, out var dt) ? dt : (DateTime?)null;
             }
             set { _birthDate = value?.ToString(DateTimePattern) ?? string.Empty; }
         }
