@@ -40,6 +40,7 @@ namespace Garteno.Devices
 			IntPtr streamPointer = IntPtr.Zero;     // Create a cache
 			ulong length = 0;
 			Bitmap result = null;
+			EDSDK.EdsProgressCallback progressCallback = ProgressFunc;
 
 			EDSDK.EdsDirectoryItemInfo dirinfo;
 
@@ -63,8 +64,8 @@ namespace Garteno.Devices
 			if (cameraError == EDSDK.EDS_ERR_OK)
 			{
 				// Progress goes to ProgressFunc. The stream is passed as context but is not read
-				// there.
-				cameraError = EDSDK.EdsSetProgressCallback(stream, ProgressFunc, EDSDKLib.EDSDK.EdsProgressOption.Periodically, stream); ;
+				// there. The delegate is kept alive below until the download has ended.
+				cameraError = EDSDK.EdsSetProgressCallback(stream, progressCallback, EDSDKLib.EDSDK.EdsProgressOption.Periodically, stream); ;
 			}
 
 			// Download the image file using the stream.						
@@ -73,6 +74,7 @@ namespace Garteno.Devices
 				// Downloads the whole file, dirinfo.Size bytes.
 				cameraError = EDSDK.EdsDownload(directoryItem, dirinfo.Size, stream);
 			}
+			GC.KeepAlive(progressCallback);
 
 			// Perform the complete process for downloaded data
 			if (cameraError == EDSDK.EDS_ERR_OK)
@@ -99,10 +101,15 @@ namespace Garteno.Devices
 				// The int cast limits the copy to 2,147,483,647 bytes.
 				Marshal.Copy(streamPointer, imageData, 0, (int)length);
 
-				using (var ms = new MemoryStream(imageData))
+				// The bitmap keeps reading its stream, so the stream is left open. Data that is no
+				// bitmap format, such as a raw image, leaves result null.
+				try
 				{
-					result = new Bitmap(ms);
-				};
+					result = new Bitmap(new MemoryStream(imageData));
+				}
+				catch (ArgumentException)
+				{
+				}
 			}
 
 			if (result != null)
