@@ -1,5 +1,6 @@
 using Garteno.ImageProcessing;
 using System;
+using System.Collections.Concurrent;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -24,6 +25,82 @@ namespace Garteno.Tests
         public void StitchingTwoOverlappingPhotosGivesAWiderPanorama()
         {
             var folder = NewFolder();
+            WritePhotos(folder);
+            var output = Path.Combine(folder, "panorama.jpg");
+            var lines = 0;
+            var hugin = new HuginToolsInterface();
+            hugin.OutputDataReceived += (s, e) => Interlocked.Increment(ref lines);
+
+            var exited = Stitch(hugin, folder, output);
+
+            Assert.Equal(0, exited.ExitCode);
+            Assert.True(lines > 0);
+            Assert.NotEmpty(exited.Output);
+            using (var panorama = new Bitmap(output))
+            {
+                Assert.True(panorama.Width > 550, "width " + panorama.Width);
+            }
+        }
+
+        [Fact]
+        public void StopStitchingEndsTheRunAndItsExitedHandlerCanStartTheNext()
+        {
+            var folder = NewFolder();
+            WritePhotos(folder);
+            var output = Path.Combine(folder, "panorama.jpg");
+            var hugin = new HuginToolsInterface();
+            var runs = new BlockingCollection<HuginExitedEventArgs>();
+            var count = 0;
+            Exception restart = null;
+            hugin.Exited += (s, e) =>
+            {
+                if (Interlocked.Increment(ref count) == 1)
+                {
+                    try
+                    {
+                        hugin.StartStitching(folder, output);
+                    }
+                    catch (Exception x)
+                    {
+                        restart = x;
+                    }
+                }
+                runs.Add(e);
+            };
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+
+            hugin.StartStitching(folder, output);
+            hugin.StopStitching();
+
+            Assert.True(runs.TryTake(out var stopped, TimeSpan.FromMinutes(1)), "Exited was not raised");
+            Assert.NotEqual(0, stopped.ExitCode);
+            Assert.Null(restart);
+            Assert.True(runs.TryTake(out var next, TimeSpan.FromMinutes(1)), "the next run's Exited was not raised");
+            Assert.Equal(0, next.ExitCode);
+            Assert.True(File.Exists(output));
+        }
+
+        [Fact]
+        public void ErrorTextBeyondThePipeBufferStillEndsTheStitch()
+        {
+            // pto_gen writes a line with its path to stderr for each photo without EXIF data.
+            var name = new string('a', 240);
+            var folder = Directory.CreateDirectory(Path.Combine(NewFolder(), name, name, name, name)).FullName;
+            for (int i = 0; i < 70; i++)
+            {
+                using (var photo = new Bitmap(16, 16))
+                {
+                    photo.Save(Path.Combine(folder, "photo" + i + ".jpg"), ImageFormat.Jpeg);
+                }
+            }
+
+            var exited = Stitch(new HuginToolsInterface(), folder, Path.Combine(folder, "panorama.jpg"));
+
+            Assert.True(exited.Error.Length > 65536, "error text " + exited.Error.Length);
+        }
+
+        private static void WritePhotos(string folder)
+        {
             var scene = new Bitmap(900, 400);
             var random = new Random(7);
             using (var g = Graphics.FromImage(scene))
@@ -41,20 +118,6 @@ namespace Garteno.Tests
                 {
                     photo.Save(Path.Combine(folder, "photo" + left + ".jpg"), ImageFormat.Jpeg);
                 }
-            }
-            var output = Path.Combine(folder, "panorama.jpg");
-            var lines = 0;
-            var hugin = new HuginToolsInterface();
-            hugin.OutputDataReceived += (s, e) => Interlocked.Increment(ref lines);
-
-            var exited = Stitch(hugin, folder, output);
-
-            Assert.Equal(0, exited.ExitCode);
-            Assert.True(lines > 0);
-            Assert.NotEmpty(exited.Output);
-            using (var panorama = new Bitmap(output))
-            {
-                Assert.True(panorama.Width > 550, "width " + panorama.Width);
             }
         }
 

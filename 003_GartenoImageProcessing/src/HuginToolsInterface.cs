@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Threading.Tasks;
 
 namespace Garteno.ImageProcessing
 {
@@ -13,6 +14,7 @@ namespace Garteno.ImageProcessing
         public event EventHandler<HuginExitedEventArgs> Exited = (e, h) => { };
         public event EventHandler<HuginExitedEventArgs> OutputDataReceived = (e, h) => { };
         private string output = "";
+        private Task<string> error;
 
         public HuginToolsInterface()
         {
@@ -35,24 +37,40 @@ namespace Garteno.ImageProcessing
             };
             process.Start();
             process.BeginOutputReadLine();
+            // stderr is read while the tools run, so a full pipe never blocks them.
+            error = process.StandardError.ReadToEndAsync();
         }
 
+        /// <summary>
+        /// Ends the tools' command interpreter, so no further tool starts. Exited reports the run
+        /// once the tool that was running has ended. Does nothing when no stitch is running.
+        /// </summary>
         public void StopStitching()
         {
-            process.Close();
+            try
+            {
+                process.Kill();
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         private void Process_Exited(object sender, EventArgs e)
         {
-            // Waits for the last output lines, then reads stderr and the exit code before Close,
+            // Waits for the last output lines, then takes stderr and the exit code before Close,
             // which releases them.
             process.WaitForExit();
-            var err = process.StandardError.ReadToEnd();
+            var err = error.Result;
             var exitcode = process.ExitCode;
-            Exited.Invoke(sender, new HuginExitedEventArgs(output, err, exitcode));
+            var exited = new HuginExitedEventArgs(output, err, exitcode);
+            // Ends the finished output read, so that the next run can begin its own.
+            process.CancelOutputRead();
             process.Close();
             // Cleared so the next run starts with empty output.
             output = "";
+            // Raised last, so that a handler may start the next run.
+            Exited.Invoke(sender, exited);
         }
 
         private void Process_OutputDataReceived(object sender, DataReceivedEventArgs e)
