@@ -25,22 +25,22 @@ namespace Garteno.Devices
             {
                 case ActionRequest.Command.CAMERA_TAKE_PICTURE:
                     {
-                        processor.PostCommand(new DSTakePictureCommand(this.Device as DSCameraDevice));
+                        processor.PostCommand(new DSTakePictureCommand(device));
                         break;
                     }
                 case ActionRequest.Command.CAMERA_VIDEO_START:
                     {
-                        processor.PostCommand(new DSOpenSessionCommand(this.Device as DSCameraDevice));
+                        processor.PostCommand(new DSOpenSessionCommand(device));
                         break;
                     }
                 case ActionRequest.Command.CAMERA_VIDEO_STOP:
                     {
-                        processor.PostCommand(new DSCloseSessionCommand(this.Device as DSCameraDevice));
+                        processor.PostCommand(new DSCloseSessionCommand(device));
                         break;
                     }
                 case ActionRequest.Command.CLOSING:
                     {
-                        processor.PostCommand(new DSCloseSessionCommand(this.Device as DSCameraDevice));
+                        processor.PostCommand(new DSCloseSessionCommand(device));
                         // The close is posted ahead of Stop, so it is queued before the processor
                         // is halted.
                         processor.Stop();

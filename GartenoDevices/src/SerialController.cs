@@ -86,7 +86,7 @@ namespace Garteno.Devices
                     // The processor stops first, then the port closes, and listeners get
                     // OnShutDown last.
                     processor.Stop();
-                    (this.Device as SerialDevice).Port.Close();
+                    device.Port.Close();
                     Device.OnShutDown(EventArgs.Empty);
                     break;
                 // Microscope commands reach this controller but are ignored.
@@ -102,23 +102,23 @@ namespace Garteno.Devices
         /// </summary>
         private void DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
-            SerialPort reciever = (sender as SerialPort);
+            SerialPort receiver = (sender as SerialPort);
 
             // second stays 0 when the port closes between the two reads.
             byte first, second = 0x00;
             try { 
-                first = (byte)reciever.ReadByte();
+                first = (byte)receiver.ReadByte();
 
                 // The port can close during shutdown after the first byte. In that case the second
                 // read is skipped.
-                if (reciever.IsOpen)
+                if (receiver.IsOpen)
                 {
-                    second = (byte)reciever.ReadByte();
+                    second = (byte)receiver.ReadByte();
                 }
             }
             catch (TimeoutException)
             {
-                (this.Device as SerialDevice).OnError(new DeviceErrorEventArgs("Serial device timeout. (DataReceived)"));
+                Device.OnError(new DeviceErrorEventArgs("Serial device timeout. (DataReceived)"));
                 return;
             }
 
@@ -136,10 +136,10 @@ namespace Garteno.Devices
                     ((SerialDevice)Device).OnResetDone(EventArgs.Empty);
                     break;
                 case 0xFF:
-                    ((SerialDevice)Device).OnError(new DeviceErrorEventArgs("Serial device error. Code: " + second.ToString("X")));
+                    Device.OnError(new DeviceErrorEventArgs("Serial device error. Code: " + second.ToString("X")));
                     break;
                 case 2:
-                    ((SerialDevice)Device).OnProgressReport(new ProgressReportEventArgs(second));
+                    Device.OnProgressReport(new ProgressReportEventArgs(second));
                     break;
             }
         }
