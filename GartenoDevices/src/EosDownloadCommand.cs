@@ -65,7 +65,7 @@ namespace Garteno.Devices
 			{
 				// Progress goes to ProgressFunc. The stream is passed as context but is not read
 				// there. The delegate is kept alive below until the download has ended.
-				cameraError = EDSDK.EdsSetProgressCallback(stream, progressCallback, EDSDKLib.EDSDK.EdsProgressOption.Periodically, stream); ;
+				cameraError = EDSDK.EdsSetProgressCallback(stream, progressCallback, EDSDK.EdsProgressOption.Periodically, stream);
 			}
 
 			// Download the image file using the stream.						

@@ -16,9 +16,7 @@ namespace Garteno.Devices
 		/// </summary>
 		public override bool Execute()
 		{
-			uint cameraError = EDSDK.EDS_ERR_OK;
-
-			cameraError = GetProperty(propertyID);
+			uint cameraError = GetProperty(propertyID);
 
 			if (cameraError != EDSDK.EDS_ERR_OK)
 			{

@@ -16,9 +16,7 @@ namespace Garteno.Devices
 		/// </summary>
 		public override bool Execute()
 		{
-			uint cameraError = EDSDK.EDS_ERR_OK;
-
-			cameraError = GetPropertyDesc(propertyID);
+			uint cameraError = GetPropertyDesc(propertyID);
 
 			if (cameraError != EDSDK.EDS_ERR_OK)
 			{

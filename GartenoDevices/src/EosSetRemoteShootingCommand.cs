@@ -25,7 +25,7 @@ namespace Garteno.Devices
 				return true;
 			}
 
-			cameraError = EDSDK.EdsSendCommand(device.Camera, 0x10F, (Int32)parameter);
+			cameraError = EDSDK.EdsSendCommand(device.Camera, EDSDK.CameraCommand_SetRemoteShooting, (Int32)parameter);
 
 			if (cameraError != EDSDK.EDS_ERR_OK)
 			{
