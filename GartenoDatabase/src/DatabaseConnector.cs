@@ -199,10 +199,6 @@ namespace Garteno.Database
                     var ret = command.ExecuteScalar();
                     dbc.Id = (long)ret;
                 }
-                catch (Exception e)
-                {
-                    throw;
-                }
                 finally
                 {
                     connection.Close();
@@ -225,10 +221,6 @@ namespace Garteno.Database
                     connection.Open();
                     command.ExecuteNonQuery();
                 }
-                catch (Exception e)
-                {
-                    throw;
-                }
                 finally
                 {
                     connection.Close();
@@ -250,10 +242,6 @@ namespace Garteno.Database
                 {
                     connection.Open();
                     command.ExecuteNonQuery();
-                }
-                catch (Exception e)
-                {
-                    throw;
                 }
                 finally
                 {

@@ -26,7 +26,7 @@ namespace Garteno.Database
             .RuleFor(o => o.Username, (f, u) => f.Internet.UserName(u.Name, u.Surname))
             .RuleFor(o => o.Password, f => f.Internet.Password(10, false, "\\w", ""));
 
-        private static Faker<dbExamination> ExFaker = new Faker<dbExamination>()
+        private static Faker<dbExamination> ExaminationFaker = new Faker<dbExamination>()
             .RuleFor(o => o.ExaminationTime, f => f.Date.Past(1))
             .RuleFor(o => o.Comment, f => f.Lorem.Sentences(f.Random.Int(1, 4), "\n"));
 
@@ -48,12 +48,12 @@ namespace Garteno.Database
         
         public static void InjectData(
             int patientCount = 3,
-            int exemCount = 3,
+            int examinationCount = 3,
             int userCount = 1,
             int birthmarkCount = 2,
             int birthmarkImageCount = 2)
         {
-            if (System.IO.Directory.Exists("./Images/")) 
+            if (Directory.Exists("./Images/")) 
             {
                 image_names = Directory.GetFiles("./Images/");
                 for (int i = 0; i < image_names.Length; i++)
@@ -74,9 +74,9 @@ namespace Garteno.Database
             {
                 var patient = PatientFaker.Generate();
                 DatabaseConnector.Insert(patient);
-                for (int j = 0; j < exemCount; j++)
+                for (int j = 0; j < examinationCount; j++)
                 {
-                    var exam = ExFaker.Generate();
+                    var exam = ExaminationFaker.Generate();
                     exam.PatientId = patient.Id;
                     exam.UserId = user_indices[randomizer.Int(0, (user_indices.Length - 1))];
                     DatabaseConnector.Insert(exam);
