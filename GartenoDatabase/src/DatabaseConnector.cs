@@ -76,9 +76,9 @@ namespace Garteno.Database
                     Console.WriteLine("{0}, {1}", img.FileName, img.ExaminationId);
                 }
                 Console.WriteLine("====================================");
-                foreach (dbExamination img in Query<dbExamination>())
+                foreach (dbExamination exam in Query<dbExamination>())
                 {
-                    Console.WriteLine("{0}, {1}", img.Comment, img.ExaminationTime);
+                    Console.WriteLine("{0}, {1}", exam.Comment, exam.ExaminationTime);
                 }
                 Console.WriteLine("====================================");
 
@@ -153,9 +153,9 @@ namespace Garteno.Database
 
                 Insert(birthmark_non);
 
-                foreach (var img in Query<dbBirthmark>())
+                foreach (var birthmark in Query<dbBirthmark>())
                 {
-                    Console.WriteLine("{0}", img.FirstBirthmarkTime);
+                    Console.WriteLine("{0}", birthmark.FirstBirthmarkTime);
                 }
                 Console.WriteLine("====================================");
             }
